@@ -5,9 +5,6 @@ using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Plugins;
 using Tekla.Structures;
 using MessageBox = System.Windows.Forms.MessageBox;
-using Polygon = Tekla.Structures.Geometry3d.Polygon;
-using Tekla.Structures.Filtering.Categories;
-using Tekla.Structures.Catalogs;
 
 namespace WX_PKLDLL
 {
