@@ -175,6 +175,23 @@ namespace WX_PKLDLL
                     gp.DrawText(p, i+"", new Color());
                 }
                 #endregion
+                #region 取梁
+                // Each picked point gives the first beam found there, in pick order. A point on no
+                // beam adds nothing.
+                var beams = new List<Beam>();
+                foreach (var p in pts)
+                {
+                    var objs = Model.GetModelObjectSelector().GetObjectsByBoundingBox(p, p);
+                    while (objs.MoveNext())
+                    {
+                        var bm = objs.Current as Beam;
+                        if (bm == null) continue;
+                        beams.Add(bm);
+                        break;
+                    }
+                }
+                CreaterLG(beams);
+                #endregion
             }
             catch (Exception Exc)
             {
