@@ -87,7 +87,7 @@ namespace Tekla.Structures.Geometry3d
         public Vector AxisX { get; set; }
         public Vector AxisY { get; set; }
 
-        public CoordinateSystem() : this(new Point(), new Vector(1, 0, 0), new Vector(0, 1, 0)) { }
+        internal CoordinateSystem() : this(new Point(), new Vector(1, 0, 0), new Vector(0, 1, 0)) { }
         public CoordinateSystem(Point origin, Vector axisX, Vector axisY) { Origin = origin; AxisX = axisX; AxisY = axisY; }
     }
 
@@ -160,7 +160,7 @@ namespace Tekla.Structures.Geometry3d
     {
         internal readonly double[,] Rows = new double[4, 3];
 
-        public Point Transform(Point point)
+        internal Point Transform(Point point)
         {
             var result = new double[3];
             for (int j = 0; j < 3; j++)
