@@ -354,7 +354,8 @@ namespace Tekla.Structures.Model
         /// height and width) meets the box between the two points of the current work plane.</summary>
         public ModelObjectEnumerator GetObjectsByBoundingBox(Point minPoint, Point maxPoint)
         {
-            return new ModelObjectEnumerator(Model.Objects.Keys.Select(Model.Read).OfType<Part>().Where(p => Meets(p, minPoint, maxPoint)));
+            var parts = Model.Objects.Values.OfType<Part>().Select(p => (Part)Model.Read(p.Identifier.ID));
+            return new ModelObjectEnumerator(parts.Where(p => Meets(p, minPoint, maxPoint)));
         }
 
         private static bool Meets(Part part, Point point1, Point point2)
