@@ -157,7 +157,9 @@ namespace WX_PKLDLL
         public override bool Run(List<InputDefinition> Input)
         {
             // Any exception is shown to the user in a message box instead of being passed to the
-            // framework. Run still returns true afterwards.
+            // framework. Run still returns true afterwards. The work plane is kept so that a leg
+            // that fails part-way does not leave the model in that leg's plane.
+            var plane = Model.GetWorkPlaneHandler().GetCurrentTransformationPlane();
             try
             {
                 GetValuesFromDialog();
@@ -177,7 +179,7 @@ namespace WX_PKLDLL
                 #endregion
                 #region 取梁
                 // Each picked point gives the first beam found there, in pick order. A point on no
-                // beam adds nothing.
+                // beam adds nothing, and a point on the beam just taken adds it only once.
                 var beams = new List<Beam>();
                 foreach (var p in pts)
                 {
@@ -186,7 +188,8 @@ namespace WX_PKLDLL
                     {
                         var bm = objs.Current as Beam;
                         if (bm == null) continue;
-                        beams.Add(bm);
+                        if (beams.Count == 0 || beams[beams.Count - 1].Identifier.ID != bm.Identifier.ID)
+                            beams.Add(bm);
                         break;
                     }
                 }
@@ -195,6 +198,7 @@ namespace WX_PKLDLL
             }
             catch (Exception Exc)
             {
+                Model.GetWorkPlaneHandler().SetCurrentTransformationPlane(plane);
                 MessageBox.Show(Exc.ToString());
             }
             return true;
@@ -227,11 +231,11 @@ namespace WX_PKLDLL
             #region 求边线数组
             PolyLine line = null;
             List<double> dists = new List<double>();
-            // A single beam is paired with itself. This still yields a two-point polyline and one
-            // offset value.
+            // A single beam has no partner. It gives a two-point polyline in the direction that fx
+            // asks for, and one offset value.
             if (beams.Count == 1)
             {
-                GetInsertPoint(beams[0], beams[0], ref line, ref dists);
+                GetInsertPoint(beams[0], null, ref line, ref dists);
             }
             else
             {
@@ -259,7 +263,8 @@ namespace WX_PKLDLL
                 // This is the left-hand normal of the leg in plan view: (x, y) becomes (-y, x). Z
                 // is dropped, so the offset always stays horizontal.
                 var vec22 = new Vector(-1 * vec.Y, vec.X, 0).GetNormal();
-                // In reverse mode the guardrail sits on the other side of the beams.
+                // In reverse mode the points run the other way, and the turned normal keeps the
+                // guardrail on the same side of the beams.
                 if (_Data.fx == 1) vec22 *= -1;
                 if (vec0 == null)
                 {
@@ -340,7 +345,8 @@ namespace WX_PKLDLL
                 // read after Select are in this plane.
                 Model.GetWorkPlaneHandler().SetCurrentTransformationPlane(new TransformationPlane(cs));
 
-                var dist = Distance.PointToPoint(p1, p2);
+                // The leg's length in plan view, the extent of the horizontal local X axis.
+                var dist = Distance.PointToPoint(new Point(p1.X, p1.Y, 0), new Point(p2.X, p2.Y, 0));
                 // This is the sideways offset of this leg, the same value used to build newpts.
                 var dist1 = dists[i];//dist1偏移量
                 List<Beam> bmlocals = new List<Beam>();
@@ -1325,8 +1331,8 @@ namespace WX_PKLDLL
             var cs1 = b1.GetCoordinateSystem();
             var vec1 = cs1.AxisX;
 
-            // Run never passes a null b2: a single beam comes in as (b, b). That case takes the
-            // branch below.
+            // A single beam comes in with a null b2. Its points run from start to end, or from end
+            // to start in reverse mode.
             if (b2 == null)
             {
                 if (_Data.fx == 1)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.UI;
 using Tekla.Structures.Geometry3d;
@@ -26,31 +27,33 @@ namespace WX_PKLDLL
                 {
                     profileString = profileString.Substring(2);
                     string[] strings = profileString.Split('-');
-                    hh = Double.Parse(strings[0]);
-                    tw = Double.Parse(strings[1]);
+                    hh = Double.Parse(strings[0], CultureInfo.InvariantCulture);
+                    tw = Double.Parse(strings[1], CultureInfo.InvariantCulture);
                     strings = strings[2].Split('*');
-                    tf = Double.Parse(strings[0]);
-                    bh = Double.Parse(strings[1]);
+                    tf = Double.Parse(strings[0], CultureInfo.InvariantCulture);
+                    bh = Double.Parse(strings[1], CultureInfo.InvariantCulture);
                 }
-                if (profileString.StartsWith("HN") || profileString.StartsWith("HM") || profileString.StartsWith("HW") || profileString.StartsWith("HB") || profileString.StartsWith("BH"))
+                else if (profileString.StartsWith("HN") || profileString.StartsWith("HM") || profileString.StartsWith("HW") || profileString.StartsWith("HB") || profileString.StartsWith("BH"))
                 {
                     profileString = profileString.Substring(2);
                     // All four are star-separated: "HN300*150*6.5*9" gives hh=300, bh=150, tw=6.5,
                     // tf=9.
                     string[] strings = profileString.Split('*');
-                    hh = Double.Parse(strings[0]);
-                    bh = Double.Parse(strings[1]);
-                    tw = Double.Parse(strings[2]);
-                    tf = Double.Parse(strings[3]);
+                    hh = Double.Parse(strings[0], CultureInfo.InvariantCulture);
+                    bh = Double.Parse(strings[1], CultureInfo.InvariantCulture);
+                    tw = Double.Parse(strings[2], CultureInfo.InvariantCulture);
+                    tf = Double.Parse(strings[3], CultureInfo.InvariantCulture);
                 }
-                // A name with none of the listed prefixes also returns true, with all four values
-                // left at zero.
+                // A name with none of the listed prefixes is not parsed: the report values below
+                // answer for it.
+                else
+                    throw new FormatException(part.Profile.ProfileString);
                 return true;
             }
             catch
             {
-                // Any parse error or missing segment lands here, and the model's report values
-                // replace whatever was parsed.
+                // Any parse error, missing segment or unlisted name lands here, and the model's
+                // report values replace whatever was parsed.
                 part.GetReportProperty("HEIGHT", ref hh);
                 part.GetReportProperty("WIDTH", ref bh);
                 part.GetReportProperty("PROFILE.WEB_THICKNESS", ref tw);

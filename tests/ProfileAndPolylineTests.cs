@@ -12,6 +12,8 @@ namespace WX_PKLDLL.Tests
         [InlineData("HN300*150*6.5*9", true, 300, 150, 6.5, 9)]
         // The star form under an HI name does not parse, so the report properties answer.
         [InlineData("HI400*200*8*13", false, 400, 200, 8, 13)]
+        // So do names with none of the listed prefixes.
+        [InlineData("H400*200*8*13", false, 400, 200, 8, 13)]
         public void GetHProReadsBothFormsAndFallsBackToReportProperties(string profile, bool parsed, double h, double b, double tw, double tf)
         {
             var part = new Beam { Profile = { ProfileString = profile } };

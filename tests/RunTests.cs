@@ -17,10 +17,12 @@ namespace WX_PKLDLL.Tests
             Host.InsertBeam(0, 100000, 6000, 100000);
 
             string drawn;
-            Host.Run(new PluginData(), "4000 100000 0\n1000 100000 0\n", out drawn);
+            var added = Host.Run(new PluginData(), "4000 100000 0\n1000 100000 0\n", out drawn);
 
             Assert.Equal(new[] { "text \"0\" at (4000, 100000, 0)", "text \"1\" at (1000, 100000, 0)" },
                 drawn.Split('\n').Select(l => l.Trim()).Where(l => l != ""));
+            // Both points are on one beam, which gets one guardrail.
+            Assert.Equal(7, Beams(added, "PD51*6").Count);
         }
 
         [Fact]
@@ -30,22 +32,23 @@ namespace WX_PKLDLL.Tests
 
             var added = Host.Run(new PluginData(), "3000 0 0\n");
 
-            // Posts 200 and 300 clear of the leg's ends, 131.5 (half the width + 31.5) beside the
-            // beam; the two end posts stop 80 lower, under the end bends.
+            // From the beam's start to its end: posts 200 and 300 clear of the leg's ends, 131.5
+            // (half the width + 31.5) to the left of the beam; the two end posts stop 80 lower,
+            // under the end bends.
             var posts = Beams(added, "PD51*6").OrderBy(p => p.StartPoint.X).ToList();
-            Assert.Equal(new[] { 300, 1050, 1800, 2800, 3800, 4800, 5800.0 }, posts.Select(p => p.StartPoint.X));
-            Assert.All(posts, p => Assert.Equal(new[] { -131.5, -175 }, new[] { p.StartPoint.Y, p.StartPoint.Z }));
+            Assert.Equal(new[] { 200, 1200, 2200, 3200, 4200, 4950, 5700.0 }, posts.Select(p => p.StartPoint.X));
+            Assert.All(posts, p => Assert.Equal(new[] { 131.5, -175 }, new[] { p.StartPoint.Y, p.StartPoint.Z }));
             Assert.Equal(new[] { 1328, 1408, 1408, 1408, 1408, 1408, 1328.0 }, posts.Select(p => p.EndPoint.Z));
             // Top rails split between posts, each with its toe plate welded under it.
-            Assert.Equal(new[] { "(3300, -131.5, 1408)-(5720, -131.5, 1408)", "(380, -131.5, 1408)-(3300, -131.5, 1408)" }, Spans(Beams(added, "PD48*3.5")));
-            Assert.Equal(new[] { "(300, -131.5, 39)-(3300, -131.5, 39)", "(3300, -131.5, 39)-(5800, -131.5, 39)" }, Spans(Beams(added, "PL4*100")));
+            Assert.Equal(new[] { "(2700, 131.5, 1408)-(5620, 131.5, 1408)", "(280, 131.5, 1408)-(2700, 131.5, 1408)" }, Spans(Beams(added, "PD48*3.5")));
+            Assert.Equal(new[] { "(200, 131.5, 39)-(2700, 131.5, 39)", "(2700, 131.5, 39)-(5700, 131.5, 39)" }, Spans(Beams(added, "PL4*100")));
             Assert.Equal(2, added.OfType<Weld>().Count(w => ((Part)w.SecondaryObject).Profile.ProfileString == "PL4*100"));
             // Middle rails at 951 and 491 in each of the six bays, the one under the rail splice split in two.
             var middle = Beams(added, "PD42*3.5");
             Assert.Equal(14, middle.Count);
             Assert.Equal(new[] { 491, 951.0 }, middle.Select(b => b.StartPoint.Z).Distinct().OrderBy(z => z));
             // Short end bends: 80 along the rail, then 80 down to the post top.
-            Assert.Equal(new[] { "(380, -131.5, 1408) (300, -131.5, 1408) (300, -131.5, 1328)", "(5720, -131.5, 1408) (5800, -131.5, 1408) (5800, -131.5, 1328)" },
+            Assert.Equal(new[] { "(280, 131.5, 1408) (200, 131.5, 1408) (200, 131.5, 1328)", "(5620, 131.5, 1408) (5700, 131.5, 1408) (5700, 131.5, 1328)" },
                 Contours(added));
         }
 
@@ -79,7 +82,8 @@ namespace WX_PKLDLL.Tests
 
             var added = Host.Run(data, "3000 300000 0\n");
 
-            // The other side; trimmed 500 and 400 at the ends, then 200 and 300 clear.
+            // The same side, in the other order: dist1 trims the beam's end by 500 and dist2 its
+            // start by 400, then 300 and 200 clear.
             var posts = Beams(added, "PD51*6").OrderBy(p => p.StartPoint.X).ToList();
             Assert.All(posts, p => Assert.Equal(300131.5, p.StartPoint.Y));
             Assert.Equal(new[] { 600, 5200.0 }, new[] { posts.First().StartPoint.X, posts.Last().StartPoint.X });
@@ -112,13 +116,13 @@ namespace WX_PKLDLL.Tests
             var beam = Host.InsertBeam(0, 500000, 6000, 500000);
             var plate = new ContourPlate { Name = "加劲板", Profile = { ProfileString = "PL10" } };
             foreach (var yz in new[] { new[] { -100, -400 }, new[] { 100, -400 }, new[] { 100, 0 }, new[] { -100, 0 } })
-                plate.AddContourPoint(new ContourPoint(new Point(1800, 500000 + yz[0], yz[1]), new Chamfer()));
+                plate.AddContourPoint(new ContourPoint(new Point(2200, 500000 + yz[0], yz[1]), new Chamfer()));
             plate.Insert();
             new Weld { MainObject = beam, SecondaryObject = plate, ShopWeld = true }.Insert();
 
             var added = Host.Run(new PluginData(), "3000 500000 0\n");
 
-            Assert.Equal(new[] { 300, 1110, 1920, 2800, 3800, 4800, 5800.0 },
+            Assert.Equal(new[] { 200, 1200, 2080, 3080, 4080, 4890, 5700.0 },
                 Beams(added, "PD51*6").Select(p => p.StartPoint.X).OrderBy(x => x));
         }
 
