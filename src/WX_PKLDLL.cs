@@ -74,19 +74,16 @@ namespace WX_PKLDLL
                 switch (pInfo.FieldType.ToString())
                 {
                     case "System.Int32":
-                        int vInt = (int)pInfo.GetValue(_Data);
-                        if (IsDefaultValue(vInt))
-                            pInfo.SetValue(_Data, (int)pInfo.GetValue(defdata));
+                        if (IsDefaultValue((int)pInfo.GetValue(_Data)))
+                            pInfo.SetValue(_Data, pInfo.GetValue(defdata));
                         break;
                     case "System.Double":
-                        double vdouble = (double)pInfo.GetValue(_Data);
-                        if (IsDefaultValue(vdouble))
-                            pInfo.SetValue(_Data, (double)pInfo.GetValue(defdata));
+                        if (IsDefaultValue((double)pInfo.GetValue(_Data)))
+                            pInfo.SetValue(_Data, pInfo.GetValue(defdata));
                         break;
                     case "System.String":
-                        string vstring = (string)pInfo.GetValue(_Data);
-                        if (IsDefaultValue(vstring))
-                            pInfo.SetValue(_Data, (string)pInfo.GetValue(defdata));
+                        if (IsDefaultValue((string)pInfo.GetValue(_Data)))
+                            pInfo.SetValue(_Data, pInfo.GetValue(defdata));
                         break;
                     default:
                         break;
@@ -115,24 +112,18 @@ namespace WX_PKLDLL
                 var v2 = pi.GetValue(userData);
                 if (v1 is double)
                 {
-                    var oldValue = (double)v1;
-                    var userValue = (double)v2;
-                    if (!IsDefaultValue(oldValue))
-                        pi.SetValue(_Data, userValue);
+                    if (!IsDefaultValue((double)v1))
+                        pi.SetValue(_Data, v2);
                 }
                 if (v1 is int)
                 {
-                    var oldValue = (int)v1;
-                    var userValue = (int)v2;
-                    if (!IsDefaultValue(oldValue))
-                        pi.SetValue(_Data, userValue);
+                    if (!IsDefaultValue((int)v1))
+                        pi.SetValue(_Data, v2);
                 }
                 if (v1 is string)
                 {
-                    var oldValue = (string)v1;
-                    var userValue = (string)v2;
-                    if (!IsDefaultValue(oldValue))
-                        pi.SetValue(_Data, userValue);
+                    if (!IsDefaultValue((string)v1))
+                        pi.SetValue(_Data, v2);
                 }
             }
             #endregion
@@ -144,7 +135,7 @@ namespace WX_PKLDLL
         {
             List<InputDefinition> inputs = new List<InputDefinition>();
             #region 选点
-            Tekla.Structures.Model.UI.Picker picker = new Picker();
+            Picker picker = new Picker();
             // The points are picked as a polygon. They are stored in this order as the single
             // input, and Run later numbers them in that same order.
             ArrayList picklist = picker.PickPoints(Picker.PickPointEnum.PICK_POLYGON);
@@ -165,16 +156,15 @@ namespace WX_PKLDLL
                 GetValuesFromDialog();
                 // Input[0] is the ArrayList of points stored by DefineInput. The Cast call throws
                 // if any item in it is not a Point.
-                ArrayList picklist = (Input[0].GetInput() as ArrayList);
+                ArrayList picklist = Input[0].GetInput() as ArrayList;
 
                 var pts = picklist.Cast<Point>().ToList();
                 #region 显示点号
                 GraphicsDrawer gp = new GraphicsDrawer();
                 for (int i = 0; i < pts.Count; i++)
                 {
-                    var p = pts[i];
                     // The label is the zero-based pick index, so the first point picked shows 0.
-                    gp.DrawText(p, i+"", new Color());
+                    gp.DrawText(pts[i], i+"", new Color());
                 }
                 #endregion
                 #region 取梁
@@ -285,8 +275,7 @@ namespace WX_PKLDLL
                     // that, newpts would hold fewer points than the polyline.
                     if (seg != null)
                     {
-                        Point newpt = seg.Point1;
-                        newpts.Add(newpt);
+                        newpts.Add(seg.Point1);
                     }
                     if (i == line.Points.Count - 2)
                     {
@@ -389,7 +378,7 @@ namespace WX_PKLDLL
                 {
                     newb2 = new Point(bmlocals[bmlocals.Count - 1].EndPoint);
                 }
-                var bmlocal_pts = bmlocals.Select(s => new { bs = s, pt = s.EndPoint }).Select(e => e.pt).ToList();
+                var bmlocal_pts = bmlocals.Select(s => s.EndPoint).ToList();
                 //定位水撑
                 var newbstart_rs = new List<Beam>();
                 var newbend_rs = new List<Beam>();
@@ -924,21 +913,19 @@ namespace WX_PKLDLL
             ls1.Point1.Z -= 175;
             ls1.Point2.Z -= 175;
             //1检查范围中是否存在洞口
-            var assem = b1.GetAssembly();
-            var asspbetween = assem.GetSecondaries().Cast<Part>().ToList();
+            var asspbetween = b1.GetAssembly().GetSecondaries().Cast<Part>().ToList();
             // The X positions of contour plates, rounded to whole units and without duplicates,
             // are the places posts must avoid. Plates named 水撑加劲板 are ignored.
             var xIndex = asspbetween
                 .Where(s => s is ContourPlate && s.Name != "水撑加劲板")
-                .Select(s => new { pt = s.GetCoordinateSystem().Origin, cp = s }).OrderBy(e => e.pt.X)
-                .Select(e => new { pd = e, x1 = Math.Round(e.pt.X, 0) })
-                .Select(e => e.x1).ToList();
+                .Select(s => s.GetCoordinateSystem().Origin.X).OrderBy(x => x)
+                .Select(x => Math.Round(x, 0)).ToList();
             xIndex = xIndex.Distinct().ToList();
             //2重新计算X轴坐标，得到新的X坐标数组
             double dx = 1000;
             List<double> dxs = new List<double>();
             // When there are no plates the value is 0, so only a post near X = 0 is moved.
-            var dx2 = xIndex.Count > 0 ? xIndex.Select(s => new { s, ys = Math.Abs(s - ls1.Point1.X) }).OrderBy(e => e.ys).Select(e => e.s).First() : 0;//计算与点1最接近的x坐标
+            var dx2 = xIndex.Count > 0 ? xIndex.OrderBy(s => Math.Abs(s - ls1.Point1.X)).First() : 0;//计算与点1最接近的x坐标
             // The first post moves forward in steps of 10 until it is at least 120 from the
             // nearest plate.
             while (Math.Abs(ls1.Point1.X - dx2) < 120)
@@ -951,7 +938,7 @@ namespace WX_PKLDLL
             while (dxs[dxs.Count - 1] < ls1.Point2.X - 500)
             {
                 var dx1 = dxs[dxs.Count - 1] + dx;
-                 dx2 = xIndex.Count > 0 ? xIndex.Select(s => new { s, ys = Math.Abs(s - dx1) }).OrderBy(e => e.ys).Select(e => e.s).First() : 0;//计算与点1最接近的x坐标
+                 dx2 = xIndex.Count > 0 ? xIndex.OrderBy(s => Math.Abs(s - dx1)).First() : 0;//计算与点1最接近的x坐标
                 // A post that falls within 120 of a plate is moved back in steps of 10, which
                 // shortens that bay.
                 while (Math.Abs(dx1 - dx2) < 120)
@@ -966,7 +953,7 @@ namespace WX_PKLDLL
                 if (ls1.Point2.X - dxq > 1020 && ls1.Point2.X - dxq <= 2000)
                 {
                     double dxz = (ls1.Point2.X + dxq) * 0.5;
-                     dx2 = xIndex.Count > 0 ? xIndex.Select(s => new { s, ys = Math.Abs(s - dxz) }).OrderBy(e => e.ys).Select(e => e.s).First() : 0;//计算与点1最接近的x坐标
+                     dx2 = xIndex.Count > 0 ? xIndex.OrderBy(s => Math.Abs(s - dxz)).First() : 0;//计算与点1最接近的x坐标
                     while (Math.Abs(dxz - dx2) < 140)
                     {
                         if (dxz > dx2)
@@ -1063,11 +1050,6 @@ namespace WX_PKLDLL
         {
             #region 计算
             var dist1 = Distance.PointToPoint(pt1, pt2);
-            var lastSZ = ptslz[ptslz.Count - 1];
-            // lastzt is only assigned here.
-            bool lastzt = true;
-            if (Distance.PointToPoint(pt2, lastSZ) < 50)
-                lastzt = false;
             var kj = 4000;//开间4米
             var vec1 = new Vector(pt2 - pt1).GetNormal();
             var sz = new List<Point>() { pt1 };
@@ -1089,19 +1071,16 @@ namespace WX_PKLDLL
                         pt3 = new Vector(sz[sz.Count - 1] + pt2) * 0.5;
                 }
                 ptslz = ptslz.OrderBy(s => Distance.PointToPoint(s, pt3)).ToList();
-                var d1 = Distance.PointToPoint(pt3, ptslz[0]);
                 // This midpoint replaces the step point. The loop then continues from the post
                 // gap, not from the raw 4000 mark.
                 pt3 = new Vector(ptslz[0] + ptslz[1]) * 0.5;
                 sz.Add(pt3);
             }
             #endregion
-            Beam b0 = null;
             for (int i = 0; i < sz.Count - 1; i++)
             {
                 Point ptz1 = new Point(sz[i]);
                 Point ptz2 = new Point(sz[i + 1]);
-                var vec3 = new Vector(ptz2 - ptz1).GetNormal();
                 #region 水撑
                 var b1 = new Beam()
                 {
@@ -1271,15 +1250,13 @@ namespace WX_PKLDLL
                 if (bl == null) continue;
                 var fa = bl.GetFatherComponent();
                 if (fa == null) continue;
-                if (bl.GetFatherComponent().Name != "栏杆")
+                if (fa.Name != "栏杆")
                 {
                     var ptss = bl.BoltPositions.Cast<Point>().ToList();
                     // Bolts within 1.5 web thicknesses of the beam plane are kept, nearest to the
                     // midpoint first.
-                    ptss = ptss.Select(p => new { p, dist = Distance.PointToPlane(p, pl) })
-                    .Where(e => e.dist < tw * 1.5)
-                    .OrderBy(e => Distance.PointToPoint(ptm, e.p))
-                    .Select(e => e.p)
+                    ptss = ptss.Where(p => Distance.PointToPlane(p, pl) < tw * 1.5)
+                    .OrderBy(p => Distance.PointToPoint(ptm, p))
                     .ToList();
                     Point pt1 = null;
                     if (ptss != null)
@@ -1378,8 +1355,7 @@ namespace WX_PKLDLL
                     // this pair.
                     if (segm != null)
                     {
-                        var pt22 = segm.Point1;
-                        AddPoint(pt22, ref polyline);
+                        AddPoint(segm.Point1, ref polyline);
                         dists.Add(wid2);
                     }
                 }
