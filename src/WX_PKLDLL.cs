@@ -337,7 +337,7 @@ namespace WX_PKLDLL
                 // The leg's length in plan view, the extent of the horizontal local X axis.
                 var dist = Distance.PointToPoint(new Point(p1.X, p1.Y, 0), new Point(p2.X, p2.Y, 0));
                 // This is the sideways offset of this leg, the same value used to build newpts.
-                var dist1 = dists[i];//dist1偏移量
+                var offset = dists[i];//偏移量
                 List<Beam> bmlocals = new List<Beam>();
                 for (; j < beams.Count; j++)
                 {
@@ -345,7 +345,7 @@ namespace WX_PKLDLL
                     b.Select();
 
                     //判断弧度
-                    if (Math.Abs(b.StartPoint.Y) > dist1 * 2 || Math.Abs(b.EndPoint.Y) > dist1 * 2) break;
+                    if (Math.Abs(b.StartPoint.Y) > offset * 2 || Math.Abs(b.EndPoint.Y) > offset * 2) break;
 
                     // The usable span of the beam, already shortened by bolts and end clearances,
                     // is ordered so that Point1 has the smaller local X.
@@ -367,60 +367,60 @@ namespace WX_PKLDLL
                     bmlocals = bmlocals.Concat(lst).ToList();
                 }
                 //创建栏杆踢脚
-                var newb1 = new Point(bmlocals[0].EndPoint);
+                var railStart = new Point(bmlocals[0].EndPoint);
                 // Legs after the first start their rail 80 from the corner, which leaves room for
                 // the bent corner piece.
-                if (i != 0) newb1.X = 80;
+                if (i != 0) railStart.X = 80;
                 // The rail stops 80 short of the leg end for the same reason. Only the last leg
                 // runs to the top of its last post.
-                var newb2 = new Point(dist - 80, 0, newb1.Z);
+                var railEnd = new Point(dist - 80, 0, railStart.Z);
                 if (i == newpts.Count - 2)
                 {
-                    newb2 = new Point(bmlocals[bmlocals.Count - 1].EndPoint);
+                    railEnd = new Point(bmlocals[bmlocals.Count - 1].EndPoint);
                 }
                 var bmlocal_pts = bmlocals.Select(s => s.EndPoint).ToList();
                 //定位水撑
-                var newbstart_rs = new List<Beam>();
-                var newbend_rs = new List<Beam>();
-                // This creates the top rails (returned in newbstart_rs) and the toe plates
-                // (returned in newbend_rs), and returns the points where the rail is split. Those
+                var topRails = new List<Beam>();
+                var toePlates = new List<Beam>();
+                // This creates the top rails (returned in topRails) and the toe plates
+                // (returned in toePlates), and returns the points where the rail is split. Those
                 // points include both ends.
-                var ptslz = CreatLGFS(newb1, newb2, bmlocal_pts, ref newbstart_rs, ref newbend_rs);
+                var splicePts = CreatLGFS(railStart, railEnd, bmlocal_pts, ref topRails, ref toePlates);
                 //去两端水撑
-                if (ptslz.Count >= 2)
+                if (splicePts.Count >= 2)
                 {
-                    ptslz.RemoveAt(0);
-                    ptslz.RemoveAt(ptslz.Count - 1);
+                    splicePts.RemoveAt(0);
+                    splicePts.RemoveAt(splicePts.Count - 1);
                 }
-                var newbstart_ts = new List<Beam>();
-                var newbend_ts = new List<Beam>();
+                var middleRails = new List<Beam>();
+                var unusedRails = new List<Beam>();
                 // Middle rails are laid between each pair of neighbouring posts.
                 for (int k = 0; k < bmlocals.Count - 1; k++)
                 {
 
                     var b1 = bmlocals[k];
                     var b2 = bmlocals[k + 1];
-                    if (ptslz.Count > 0)
+                    if (splicePts.Count > 0)
                     {//竖栏与水撑距离小于500不出横栏
                         // Uses the midpoint between the two post tops.
                         var pt = new Vector(b1.EndPoint + b2.EndPoint) * 0.5;
-                        var ptswz = ptslz.OrderBy(s => Distance.PointToPoint(s, pt)).First();
-                        var dis = Distance.PointToPoint(ptswz, pt);
+                        var splicePt = splicePts.OrderBy(s => Distance.PointToPoint(s, pt)).First();
+                        var dis = Distance.PointToPoint(splicePt, pt);
                         // If a top-rail splice lies within 500 of that midpoint, the middle rails
                         // are split at the splice. Each half is connected only to its own post.
                         if (dis < 500)
                         {
-                            CreatLGFS2(b1, null, null, ptswz, true, ref newbstart_ts, ref newbend_ts);
-                            CreatLGFS2(null, b2, ptswz, null, false, ref newbstart_ts, ref newbend_ts);
+                            CreatLGFS2(b1, null, null, splicePt, true, ref middleRails, ref unusedRails);
+                            CreatLGFS2(null, b2, splicePt, null, false, ref middleRails, ref unusedRails);
                             continue;
                         }
                     }
-                    CreatLGFS2(b1, b2, null, null, false, ref newbstart_ts, ref newbend_ts);
+                    CreatLGFS2(b1, b2, null, null, false, ref middleRails, ref unusedRails);
                     // On later legs the first bay also gets middle rails from the 80 corner gap to
                     // the first post.
                     if (i != 0 && k == 0)
                     {
-                        CreatLGFS2(null, b1, newb1, null, false, ref newbstart_ts, ref newbend_ts);
+                        CreatLGFS2(null, b1, railStart, null, false, ref middleRails, ref unusedRails);
                     }
                     // On every leg except the last, the final post gets middle rails out to the
                     // rail end 80 before the corner. The inner test repeats the outer one, so the
@@ -428,16 +428,16 @@ namespace WX_PKLDLL
                     if (k == bmlocals.Count - 2 && i < newpts.Count - 2)
                     {
                         if (i < newpts.Count - 2)
-                            CreatLGFS2(b2, null, null, newb2, true, ref newbstart_ts, ref newbend_ts);
+                            CreatLGFS2(b2, null, null, railEnd, true, ref middleRails, ref unusedRails);
                         else
-                            CreatLGFS2(b2, null, null, newb2, false, ref newbstart_ts, ref newbend_ts);
+                            CreatLGFS2(b2, null, null, railEnd, false, ref middleRails, ref unusedRails);
                     }
                 }
                 // Start return of the whole guardrail, built at the start of the first top rail.
                 if (i == 0)
                 {
-                    // bs is the first top-rail piece. newbstart_rs must not be empty here.
-                    var bs = newbstart_rs[0];
+                    // bs is the first top-rail piece. topRails must not be empty here.
+                    var bs = topRails[0];
                     var pt1 = new Point(bs.StartPoint);
                     var newpt1 = new Point(pt1.X - _Data.ex1, pt1.Y, pt1.Z);
                     var vec11 = new Vector(newpt1 - pt1).GetNormal();
@@ -554,7 +554,7 @@ namespace WX_PKLDLL
                         // The top rail is pulled back to the start of the loop. The toe plate is
                         // extended by ex1 so that it reaches under the return.
                         bs.StartPoint = newpt1_1;
-                        var bm = newbend_rs[0];
+                        var bm = toePlates[0];
                         bm.StartPoint += vec11 * _Data.ex1;
                         bm.Modify();
                     }
@@ -602,7 +602,7 @@ namespace WX_PKLDLL
                 // and the last toe plate and measuring ex2 forward along local X.
                 if (i == newpts.Count - 2)
                 {
-                    var be = newbstart_rs[newbstart_rs.Count - 1];
+                    var be = topRails[topRails.Count - 1];
                     var pt1 = new Point(be.EndPoint);
                     var newpt1 = new Point(pt1.X + _Data.ex2, pt1.Y, pt1.Z);
                     var vec11 = new Vector(newpt1 - pt1).GetNormal();
@@ -714,7 +714,7 @@ namespace WX_PKLDLL
                         // The rail end is moved to the start of the loop, ex2 - 80 beyond its old
                         // end.
                         be.EndPoint.X += _Data.ex2 - 80;
-                        var bm = newbend_rs[newbend_rs.Count - 1];
+                        var bm = toePlates[toePlates.Count - 1];
                         bm.EndPoint += vec11 * _Data.ex2;
                         bm.Modify();
                     }
@@ -761,7 +761,7 @@ namespace WX_PKLDLL
                 if (i != 0 && b0 != null)
                 {
                     b0.Select();
-                    var firstB = newbend_rs[0];
+                    var firstB = toePlates[0];
                     // The welds go to the shorter of the two toe plates that meet at the corner.
                     var b2 = Distance.PointToPoint(b0.StartPoint, b0.EndPoint) <
                         Distance.PointToPoint(firstB.EndPoint, firstB.StartPoint) ? b0 : firstB;
@@ -772,7 +772,7 @@ namespace WX_PKLDLL
                     // The other arm of each bent piece points back along the previous toe plate,
                     // 80 long.
                     var vec11 = new Vector(b0.StartPoint - b0.EndPoint).GetNormal();
-                    var newVec = newpt1 + vec11 * 80;
+                    var armEnd = newpt1 + vec11 * 80;
                     var ybpbb = new PolyBeam()
                     {
                         Name = "踢脚板",
@@ -783,7 +783,7 @@ namespace WX_PKLDLL
                         Position = { Depth = Position.DepthEnum.FRONT, Rotation = Position.RotationEnum.TOP, Plane = Position.PlaneEnum.RIGHT, PlaneOffset = 25.5 },
                         Class = "5"
                     };
-                    ybpbb.AddContourPoint(new ContourPoint(newVec, new Chamfer()));
+                    ybpbb.AddContourPoint(new ContourPoint(armEnd, new Chamfer()));
                     ybpbb.AddContourPoint(new ContourPoint(newpt1, new Chamfer(75, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
                     ybpbb.AddContourPoint(new ContourPoint(pt, new Chamfer()));
                     if (ybpbb.Insert())
@@ -809,7 +809,7 @@ namespace WX_PKLDLL
                     };
                     // At +1369 the piece is at top-rail level. At +912 (1369 - 457) it is at the
                     // upper middle rail. At +452 (1369 - 917) it is at the lower middle rail.
-                    ybpbb2.AddContourPoint(new ContourPoint(newVec + new Vector(0, 0, 1369), new Chamfer()));
+                    ybpbb2.AddContourPoint(new ContourPoint(armEnd + new Vector(0, 0, 1369), new Chamfer()));
                     ybpbb2.AddContourPoint(new ContourPoint(newpt1 + new Vector(0, 0, 1369), new Chamfer(75, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
                     ybpbb2.AddContourPoint(new ContourPoint(pt + new Vector(0, 0, 1369), new Chamfer()));
                     if (ybpbb2.Insert())
@@ -833,7 +833,7 @@ namespace WX_PKLDLL
                         Position = { Depth = Position.DepthEnum.MIDDLE, Rotation = Position.RotationEnum.TOP, Plane = Position.PlaneEnum.MIDDLE },
                         Class = "5"
                     };
-                    ybpbb3.AddContourPoint(new ContourPoint(newVec + new Vector(0, 0, 452), new Chamfer()));
+                    ybpbb3.AddContourPoint(new ContourPoint(armEnd + new Vector(0, 0, 452), new Chamfer()));
                     ybpbb3.AddContourPoint(new ContourPoint(newpt1 + new Vector(0, 0, 452), new Chamfer(75, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
                     ybpbb3.AddContourPoint(new ContourPoint(pt + new Vector(0, 0, 452), new Chamfer()));
                     if (ybpbb3.Insert())
@@ -857,7 +857,7 @@ namespace WX_PKLDLL
                         Position = { Depth = Position.DepthEnum.MIDDLE, Rotation = Position.RotationEnum.TOP, Plane = Position.PlaneEnum.MIDDLE },
                         Class = "5"
                     };
-                    ybpbb4.AddContourPoint(new ContourPoint(newVec + new Vector(0, 0, 912), new Chamfer()));
+                    ybpbb4.AddContourPoint(new ContourPoint(armEnd + new Vector(0, 0, 912), new Chamfer()));
                     ybpbb4.AddContourPoint(new ContourPoint(newpt1 + new Vector(0, 0, 912), new Chamfer(75, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
                     ybpbb4.AddContourPoint(new ContourPoint(pt + new Vector(0, 0, 912), new Chamfer()));
                     if (ybpbb4.Insert())
@@ -873,11 +873,11 @@ namespace WX_PKLDLL
                 }
                 // The last toe plate of this leg is kept so the next leg can build its corner
                 // pieces.
-                if (newbend_rs.Count > 0) b0 = newbend_rs[newbend_rs.Count - 1];
+                if (toePlates.Count > 0) b0 = toePlates[toePlates.Count - 1];
                 //横栏杆定位竖水撑
-                for (int p = 0; p < newbstart_rs.Count; p++)
+                for (int p = 0; p < topRails.Count; p++)
                 {
-                    var bs1 = newbstart_rs[p];
+                    var bs1 = topRails[p];
                     var ls1 = new LineSegment(bs1.StartPoint, bs1.EndPoint);
                     for (int q = 0; q < bmlocals.Count; q++)
                     {
@@ -1049,20 +1049,20 @@ namespace WX_PKLDLL
         private List<Point> CreatLGFS(Point pt1, Point pt2, List<Point> ptslz,ref List<Beam> fss,ref List<Beam> tjs)
         {
             #region 计算
-            var dist1 = Distance.PointToPoint(pt1, pt2);
+            var length = Distance.PointToPoint(pt1, pt2);
             var kj = 4000;//开间4米
             var vec1 = new Vector(pt2 - pt1).GetNormal();
             var sz = new List<Point>() { pt1 };
-            while (Distance.PointToPoint(sz[sz.Count - 1], pt1) < dist1 - 100)
+            while (Distance.PointToPoint(sz[sz.Count - 1], pt1) < length - 100)
             {
                 var pt3 = sz[sz.Count - 1] + vec1 * kj;
                 // Inside the last 9000 (2 × 4000 + 1000): within 1000 of the end the rail runs
                 // straight to pt2. Otherwise the joint goes halfway to the end. Example, for a
                 // length of 10000: the first step to 4000 is past 1000, so the joint moves to
                 // 5000, then to the midpoint of the two posts nearest to it.
-                if (Distance.PointToPoint(pt3, pt1) > dist1 - (kj * 2 + 1000))
+                if (Distance.PointToPoint(pt3, pt1) > length - (kj * 2 + 1000))
                 {
-                    if(Distance.PointToPoint(pt3, pt1) > dist1 - 1000)
+                    if(Distance.PointToPoint(pt3, pt1) > length - 1000)
                     {
                         sz.Add(pt2);
                         break;
@@ -1130,9 +1130,10 @@ namespace WX_PKLDLL
         /// <summary>
         /// Lays the two middle rails between b1 and b2, or between a post and a given point. The
         /// rails sit 457 and 917 below the top points. Each rail is connected to whichever posts
-        /// are given. Pairs shorter than 50 are skipped. Only cds1 receives the rails.
+        /// are given. Pairs shorter than 50 are skipped. Both rails go into rails; unusedRails is
+        /// left as given.
         /// </summary>
-        private void CreatLGFS2(Beam b1, Beam b2,Point pt1,Point pt2,bool tt, ref List<Beam> cds1,ref List<Beam> cds2)
+        private void CreatLGFS2(Beam b1, Beam b2,Point pt1,Point pt2,bool tt, ref List<Beam> rails,ref List<Beam> unusedRails)
         {
             // If a point is null, the top of the matching post is used, so at least one of each
             // pair (post, point) must be given.
@@ -1215,8 +1216,8 @@ namespace WX_PKLDLL
                 jh2.LoadAttributesFromFile("1");
                 jh2.Insert();
             }
-            cds1.Add(b11);
-            cds1.Add(b22);
+            rails.Add(b11);
+            rails.Add(b22);
         }
         /// <summary>
         /// 得到最长部分
