@@ -252,24 +252,24 @@ namespace WX_PKLDLL
                 var vec = new Vector(p2 - p1).GetNormal();
                 // This is the left-hand normal of the leg in plan view: (x, y) becomes (-y, x). Z
                 // is dropped, so the offset always stays horizontal.
-                var vec22 = new Vector(-1 * vec.Y, vec.X, 0).GetNormal();
+                var side = new Vector(-1 * vec.Y, vec.X, 0).GetNormal();
                 // In reverse mode the points run the other way, and the turned normal keeps the
                 // guardrail on the same side of the beams.
-                if (_Data.fx == 1) vec22 *= -1;
+                if (_Data.fx == 1) side *= -1;
                 if (vec0 == null)
                 {
-                    newpts.Add(p1 + vec22 * dists[i]);
+                    newpts.Add(p1 + side * dists[i]);
                     // For a single-leg polyline the far end is added here, because the loop runs
                     // only once.
                     if (line.Points.Count == 2)
-                        newpts.Add(p2 + vec22 * dists[i]);
+                        newpts.Add(p2 + side * dists[i]);
                 }
                 else
                 {
                     // newpts[i - 1] is the offset point of the previous leg's start, and vec0 is
                     // that leg's direction.
                     Line line1 = new Line(newpts[i - 1], vec0);
-                    Line line2 = new Line(p1 + vec22 * dists[i], vec);
+                    Line line2 = new Line(p1 + side * dists[i], vec);
                     var seg = Intersection.LineToLine(line1, line2);
                     // For parallel lines no intersection is returned and no point is added. After
                     // that, newpts would hold fewer points than the polyline.
@@ -280,7 +280,7 @@ namespace WX_PKLDLL
                     if (i == line.Points.Count - 2)
                     {
                         // The last end point uses the last offset distance in the list.
-                        newpts.Add(p2 + vec22 * dists[dists.Count - 1]);
+                        newpts.Add(p2 + side * dists[dists.Count - 1]);
                     }
                 }
                 vec0 = new Vector(vec);
